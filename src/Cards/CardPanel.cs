@@ -13,7 +13,10 @@ namespace Cards
     {
         public static CardPanel Main;
 
-        public EntityType CurrentTab { get; private set; }
+        /// <summary>
+        /// No tab until the first SwitchTab, so opening the panel on any tab fills it.
+        /// </summary>
+        public EntityType CurrentTab { get; private set; } = (EntityType)(-1);
 
         [SerializeField] List<CardView> cardViews = new();
 
@@ -151,6 +154,9 @@ namespace Cards
             // The panel starts hidden after the button listeners are registered.
             gameObject.SetActive(false);
         }
+
+        // A hidden panel forgets its tab, so the next battle's cards are shown afresh.
+        void OnDisable() => CurrentTab = (EntityType)(-1);
 
         /// <summary>
         /// Must be called only with a card selected; the button is moved to the card's horizontal

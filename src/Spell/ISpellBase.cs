@@ -29,15 +29,16 @@ namespace Spell
     public class SpellHealAOE : ISpellBase
     {
         /// <summary>
-        /// radius is not read here; the heal is a fraction passed to HealPercent for every ally in
-        /// the detector.
+        /// radius sizes the indicator's detector; the heal is a fraction passed to HealPercent for
+        /// every ally in the detector.
         /// </summary>
         public const float radius = 3f, healPercent = 0.5f;
         private SpellDetector _detector;
 
         public void UseIndicator(Indicator indicator)
         {
-
+            _detector = indicator.detector;
+            indicator.SetRadius(radius);
         }
 
         /// <summary>
@@ -59,7 +60,8 @@ namespace Spell
 
         public void UseIndicator(Indicator indicator)
         {
-
+            _detector = indicator.detector;
+            indicator.SetRadius(radius);
         }
 
         public void FinishCast(Vector2 position)

@@ -53,4 +53,22 @@ namespace UX
 			gameObject.SetActive(false);
 		}
 	}
+
+	public enum TipContext
+	{
+		Unknown,
+		ChoosePlaceToSummon,
+		ChooseHeroToFollow,
+		ChoosePlaceToBuild,
+		ChoosePlaceToMove
+	}
+
+	public enum ErrorContext
+	{
+		ReachMaximumNumberOfHeroes,
+		LetSummonHeroesFirst,
+		NeedAtLeastOneHeroWithoutMinions,
+		CanOnlyBeUsedAtDay,
+		CanOnlyBeUsedAtNight
+	}
 }

@@ -10,6 +10,15 @@ using UnityEngine;
 
 namespace AI.Actions
 {
+    public class AttackHeroFish : AttackRanged
+    {
+        public override EntityAction Action { get; } = new Attack_HeroFish();
+        /// <summary>
+        /// Range of random delays in seconds between successive projectiles of one volley.
+        /// </summary>
+        public Vector2 delayShoot = new(0.05f, 0.1f);
+    }
+
     public class Attack_HeroFish : Attack_Ranged
     {
         int ProjectileAmount;

@@ -1,0 +1,15 @@
+// Stand-in for TextMeshPro: text components that only hold their text and colour.
+using UnityEngine;
+
+namespace TMPro
+{
+    public class TMP_Text : MonoBehaviour
+    {
+        public string text;
+        public Color color = Color.white;
+        public void SetText(string value) => text = value;
+    }
+
+    public class TextMeshPro : TMP_Text { }
+    public class TextMeshProUGUI : TMP_Text { }
+}

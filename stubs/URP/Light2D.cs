@@ -1,0 +1,19 @@
+// Stand-in for URP's 2D light, plus one type each for the Rendering and Serialization namespaces the game imports.
+using System;
+
+namespace UnityEngine.Rendering.Universal
+{
+    public class Light2D : Behaviour
+    {
+        public Color color = Color.white;
+        public float intensity = 1;
+    }
+}
+
+namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On } }
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}

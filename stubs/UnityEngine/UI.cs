@@ -1,0 +1,71 @@
+// Stand-in for UnityEngine.EventSystems and UnityEngine.UI: the UI object under the pointer is set by the host; a release on a button clicks it.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent
+    {
+        Action listeners;
+        public void AddListener(Action call) => listeners += call;
+        public void RemoveAllListeners() => listeners = null;
+        public void Invoke() => listeners?.Invoke();
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current;
+        /// <summary>Host side: the topmost UI object under the pointer, or null when the pointer is over the world.</summary>
+        public GameObject pointerOver;
+
+        void Awake() => current = this;
+
+        public bool IsPointerOverGameObject() => pointerOver && pointerOver.activeInHierarchy;
+
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = pointerOver });
+        }
+
+        void Update()
+        {
+            if (!Input.GetMouseButtonUp(0) || !IsPointerOverGameObject()) return;
+            for (var t = pointerOver.transform; t != null; t = t.parent)
+                if (t.GetComponent<UI.Button>() is { } button && button.enabled)
+                {
+                    if (button.interactable) button.onClick.Invoke();
+                    return;
+                }
+        }
+    }
+
+    public class PointerEventData
+    {
+        public Vector2 position;
+        public PointerEventData(EventSystem eventSystem) { }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Button : MonoBehaviour
+    {
+        public bool interactable = true;
+        public ButtonClickedEvent onClick = new();
+        public class ButtonClickedEvent : Events.UnityEvent { }
+    }
+
+    public class Image : MonoBehaviour
+    {
+        public Color color = Color.white;
+    }
+}
