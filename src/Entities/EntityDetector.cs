@@ -16,18 +16,16 @@ namespace Entities
         public bool NoTarget => targets.Count == 0;
 
         Entity owner;
-        CircleCollider2D area;
 
         void Awake()
         {
             owner = GetComponentInParent<Entity>();
-            area = GetComponent<CircleCollider2D>();
-            area.isTrigger = true;
+            GetComponent<CircleCollider2D>().isTrigger = true;
         }
 
         public void SetRadius(float radius)
         {
-            area.radius = radius;
+            GetComponent<CircleCollider2D>().radius = radius;
         }
 
         void OnTriggerEnter2D(Collider2D other)

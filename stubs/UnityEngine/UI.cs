@@ -21,20 +21,23 @@ namespace UnityEngine.EventSystems
         public static EventSystem current;
         /// <summary>Host side: the topmost UI object under the pointer, or null when the pointer is over the world.</summary>
         public GameObject pointerOver;
+        GameObject hit;
 
         void Awake() => current = this;
 
-        public bool IsPointerOverGameObject() => pointerOver && pointerOver.activeInHierarchy;
+        /// <summary>As Unity's input module, the UI under the pointer is found once a frame, before the clicks.</summary>
+        public bool IsPointerOverGameObject() => hit;
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
-            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = pointerOver });
+            if (hit) raycastResults.Add(new RaycastResult { gameObject = hit });
         }
 
         void Update()
         {
-            if (!Input.GetMouseButtonUp(0) || !IsPointerOverGameObject()) return;
-            for (var t = pointerOver.transform; t != null; t = t.parent)
+            hit = pointerOver && pointerOver.activeInHierarchy ? pointerOver : null;
+            if (!Input.GetMouseButtonUp(0) || !hit) return;
+            for (var t = hit.transform; t != null; t = t.parent)
                 if (t.GetComponent<UI.Button>() is { } button && button.enabled)
                 {
                     if (button.interactable) button.onClick.Invoke();
