@@ -22,7 +22,10 @@ namespace AI
 
         bool CanMove => Self.Agent && !Self.IsMovePrevent;
 
-        public EntityAction Current => running < 0 ? null : branches[running].action;
+        /// <summary>
+        /// The running action, or the last one when none runs.
+        /// </summary>
+        public EntityAction Current { get; private set; }
 
         void Awake()
         {
@@ -60,7 +63,8 @@ namespace AI
             if (running < 0)
             {
                 running = best;
-                branches[running].action.OnStart();
+                Current = branches[running].action;
+                Current.OnStart();
             }
             if (running >= 0 && branches[running].action.OnUpdate() != TaskStatus.Running) Stop();
         }
