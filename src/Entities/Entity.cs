@@ -252,11 +252,12 @@ namespace Entities
             : null;
 
         /// <summary>
-        /// Stops a little inside the attack range, measured to the edge of the target's hit box.
+        /// Stops a little inside the attack range, measured to the nearest edge of the target's hit box from its foot.
         /// </summary>
         public float GetStopDistanceToAttack(Entity target)
         {
-            var edge = target && target.hitBox ? Mathf.Min(target.hitBox.size.x, target.hitBox.size.y) / 2 : 0;
+            var box = target ? target.hitBox : null;
+            var edge = box ? Mathf.Max(0, Mathf.Min(box.size.x / 2 - Mathf.Abs(box.offset.x), box.size.y / 2 - Mathf.Abs(box.offset.y))) : 0;
             return attackRange.y * 0.9f + edge;
         }
 
