@@ -16,8 +16,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         public AsyncOperationHandle(T result) => Result = result;
         public T Result { get; }
-        public bool IsDone => true;
-        public AsyncOperationStatus Status => AsyncOperationStatus.Succeeded;
         public Awaiter GetAwaiter() => new(Result);
 
         public readonly struct Awaiter : INotifyCompletion

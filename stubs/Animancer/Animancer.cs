@@ -43,8 +43,6 @@ namespace Animancer
     {
         AnimancerState current;
 
-        public void Stop() => current = null;
-
         /// Returns null (and plays nothing) for a null clip or an inactive/destroyed object.
         public AnimancerState Play(ClipTransition transition)
         {

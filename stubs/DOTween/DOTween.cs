@@ -67,8 +67,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) =>
             new(duration, () => { var a = getter(); return t => setter(t >= 1 ? endValue : Color.Lerp(a, endValue, t)); });
-
-        public static void Kill(object target) { foreach (var t in live) if (Equals(t.target, target)) t.Kill(); }
     }
 
     public static class TweenSettingsExtensions

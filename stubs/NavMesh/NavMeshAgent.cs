@@ -6,7 +6,6 @@ namespace UnityEngine.AI
         public float speed = 3.5f;
         public float stoppingDistance;
         public int avoidancePriority = 50;
-        public bool updateRotation = true, updateUpAxis = true;
         public Vector3 velocity { get; private set; }
         public Vector3 destination { get; private set; }
         public bool hasPath { get; private set; }
@@ -38,10 +37,7 @@ namespace UnityEngine.AI
         }
     }
 
-    public class NavMeshObstacle : Behaviour
-    {
-        public float radius = 0.5f;
-    }
+    public class NavMeshObstacle : Behaviour { }
 }
 
 namespace UnityEngine.AI

@@ -10,6 +10,5 @@ namespace TMPro
         public void SetText(string value) => text = value;
     }
 
-    public class TextMeshPro : TMP_Text { }
     public class TextMeshProUGUI : TMP_Text { }
 }

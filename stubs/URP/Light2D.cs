@@ -6,7 +6,6 @@ namespace UnityEngine.Rendering.Universal
     public class Light2D : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1;
     }
 }
 
@@ -15,5 +14,5 @@ namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On } }
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field)]
-    public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }

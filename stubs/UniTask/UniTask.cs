@@ -37,7 +37,6 @@ namespace Cysharp.Threading.Tasks
         public void Forget() => OnCompleted(() => { try { GetResult(); } catch (OperationCanceledException) { } catch (Exception e) { Debug.LogException(e); } });
 
         public static UniTask CompletedTask { get; } = new() { Status = UniTaskStatus.Succeeded };
-        public static UniTask<T> FromResult<T>(T value) => new() { Status = UniTaskStatus.Succeeded, result = value };
 
         /// <summary>Game time: done on the first frame after the call whose summed deltaTime reaches delay.</summary>
         public static UniTask Delay(TimeSpan delay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = default, CancellationToken cancellationToken = default)
@@ -45,8 +44,6 @@ namespace Cysharp.Threading.Tasks
             var left = delay.TotalSeconds - 1e-6;
             return Wait(() => (left -= Time.deltaTime) <= 0, cancellationToken);
         }
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = default, CancellationToken cancellationToken = default)
-            => Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, delayTiming, cancellationToken);
         public static UniTask Yield(CancellationToken cancellationToken = default) => Wait(() => true, cancellationToken);
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = default, CancellationToken cancellationToken = default) => Wait(predicate, cancellationToken);
 
@@ -89,14 +86,6 @@ namespace Cysharp.Threading.Tasks
         internal UniTask() { }
         public new UniTask<T> GetAwaiter() => this;
         public new T GetResult() { base.GetResult(); return result; }
-    }
-
-    public class UniTaskCompletionSource
-    {
-        public UniTask Task { get; } = new();
-        public bool TrySetResult() => Task.Complete(UniTaskStatus.Succeeded);
-        public bool TrySetException(Exception exception) => Task.Fail(exception);
-        public bool TrySetCanceled(CancellationToken cancellationToken = default) => Task.Fail(new OperationCanceledException(cancellationToken));
     }
 
     /// <summary>Builder of `async UniTask` methods; continuations resume the state machine inline, no ExecutionContext.</summary>

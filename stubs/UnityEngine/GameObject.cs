@@ -15,7 +15,6 @@ namespace UnityEngine
         public bool isAsset { get; private set; } = BuildingAssets;
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         public GameObject() : this("New Game Object") { }
 
@@ -122,7 +121,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
@@ -144,8 +142,6 @@ namespace UnityEngine
         {
             foreach (var c in gameObject.components.ToArray()) if (!c.destroyed) c.Message(method, arg);
         }
-
-        internal bool HasMessage(string method) => Find(GetType(), method) != null;
 
         internal void Message(string method, object arg = null)
         {
@@ -230,13 +226,7 @@ namespace UnityEngine
             foreach (var b in live.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Message("Update");
         }
-
-        /// <summary>Every live behaviour, for the host's reports.</summary>
-        public static IEnumerable<Behaviour> All => live.Where(b => !b.destroyed);
     }
 
-    public class MonoBehaviour : Behaviour
-    {
-        public static void print(object message) => Debug.Log(message);
-    }
+    public class MonoBehaviour : Behaviour { }
 }

@@ -41,7 +41,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         static readonly List<Camera> cameras = new();
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public float aspect => (float)Screen.width / Screen.height;
 

@@ -41,8 +41,6 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() => destroyed = true;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             var clone = Instantiate(original, parent, false);
@@ -67,11 +65,7 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type);
-    }
+    public class ScriptableObject : Object { }
 
     /// <summary>Unity's serialization rules: which fields an inspector keeps, and copying them into a clone.</summary>
     public static class Serializer
@@ -151,8 +145,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
     }
 

@@ -9,7 +9,6 @@ namespace UnityEngine.Events
     {
         Action listeners;
         public void AddListener(Action call) => listeners += call;
-        public void RemoveAllListeners() => listeners = null;
         public void Invoke() => listeners?.Invoke();
     }
 }
