@@ -10,6 +10,7 @@ using Xunit;
 public class Issue5Tests
 {
     static GameObject Ui(string name) => Scene.Root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     static string[] Shown => CardPanel.Main.DisplayCards.Select(c => c.id).ToArray();
 
     [Fact]
@@ -19,8 +20,8 @@ public class Issue5Tests
         var panel = CardPanel.Main;
         Game.Run("ui tab_Trap");
         Assert.Equal(new[] { "trap_001", "trap_002", "trap_003", "trap_004" }, Shown);
-        Assert.True(Ui("tab_Trap").transform.Find("Current").gameObject.activeSelf);
-        Assert.False(Ui("tab_Hero").transform.Find("Current").gameObject.activeSelf);
+        Assert.True(Child(Ui("tab_Trap"), "Current").activeSelf);
+        Assert.False(Child(Ui("tab_Hero"), "Current").activeSelf);
         panel.TrapCards.AddRange(panel.TrapCards.ToList());
         Game.Run("ui tab_Hero", "ui tab_Trap");
         Assert.Equal(5, Shown.Length);

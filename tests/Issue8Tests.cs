@@ -73,7 +73,7 @@ public class Issue8Tests
     {
         Game.Start();
         var trap = Game.Spawn("trap_004", -10, 0);
-        var ready = trap.transform.Find("ready").gameObject;
+        var ready = trap.GetComponentsInChildren<Transform>(true).First(t => t.name == "ready").gameObject;
         PlayerLoop.Seconds(2);
         Assert.False(ready.activeSelf);
         TDGame.Battle.StartNight();

@@ -18,10 +18,10 @@ namespace Maps
             Current = this;
         }
 
-        public static async UniTask Load()
+        public static UniTask Load()
         {
             if (Current) Current.surface.BuildNavMesh();
-            await UniTask.CompletedTask;
+            return UniTask.CompletedTask;
         }
     }
 }

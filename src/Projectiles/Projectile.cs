@@ -23,7 +23,6 @@ namespace Projectiles
     {
         public float speed = 10f;
 
-        Entity owner;
         Entity target;
         Vector3 lastTargetPosition;
         Action<Entity, Projectile> onHit;
@@ -33,7 +32,6 @@ namespace Projectiles
         {
             var shot = param == ProjectileParam.Prefab ? Instantiate(projectile, Maps.LevelContainer.Projectiles) : projectile;
             shot.transform.position = from;
-            shot.owner = owner;
             shot.target = target;
             shot.lastTargetPosition = target.transform.position;
             shot.onHit = onHit;

@@ -9,8 +9,6 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     /// An operation that is already complete: awaiting it gives Result at once.
     public readonly struct AsyncOperationHandle<T>
     {

@@ -42,10 +42,9 @@ namespace UnityEngine.AI
 
 namespace UnityEngine.AI
 {
-    /// <summary>Stand-in for the 2D navmesh surface component: agents of this stand-in walk straight lines, so a build only marks the surface ready.</summary>
+    /// <summary>Stand-in for the 2D navmesh surface component: agents of this stand-in walk straight lines, so a build has nothing to bake.</summary>
     public class NavMeshSurface : Behaviour
     {
-        public bool built { get; private set; }
-        public void BuildNavMesh() => built = true;
+        public void BuildNavMesh() { }
     }
 }

@@ -39,12 +39,6 @@ namespace UnityEngine
             newParent?.children.Add(this);
             if (worldPositionStays) position = world;
         }
-
-        public Transform Find(string childName)
-        {
-            foreach (var c in children) if (c.name == childName) return c;
-            return null;
-        }
     }
 
     public class RectTransform : Transform
