@@ -11,6 +11,7 @@ public class Issue5Tests
 {
     static GameObject Ui(string name) => Scene.Root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    static string Tip => Ui("Tip").activeSelf ? Ui("TipText").GetComponent<TMP_Text>().text : "";
     static string[] Shown => CardPanel.Main.DisplayCards.Select(c => c.id).ToArray();
 
     [Fact]
@@ -90,12 +91,36 @@ public class Issue5Tests
         var mages = Game.Units("minion_mage");
         Assert.Equal(2, mages.Length);
         Assert.All(mages, m => Assert.True(m.Commander == hero && Vector2.Distance(m.transform.position, hero.transform.position) <= 3));
+        Game.Spawn("hero_fish", -8, 3);
         Game.Run("ui card_1", "ui command", "mouse 4 0.4", "click 0");
         Assert.Empty(Game.Units("minion_archer"));
         Assert.True(EntityPlacer.Main.InProgress);
         hero.Teleport(new Vector2(-6, 0));
         Game.Run("seconds 5");
         Assert.All(mages, m => Assert.True(Vector2.Distance(m.transform.position, hero.transform.position) < 5));
+    }
+
+    [Fact]
+    public void HeroLimitAndNoHeroWithoutMinionsMakeTheirTabUnusable()
+    {
+        Game.Start();
+        var panel = CardPanel.Main;
+        TDGame.Battle.MaxHeroesAmount = 1;
+        panel.HeroCards.Add(new Card(panel.HeroCards[0].Config, EntityType.Hero));
+        Game.Run("ui tab_Minion");
+        Assert.Equal("Let's summon the heroes first.", Tip);
+        Assert.All(panel.DisplayCards, c => Assert.False(c.CanUse));
+        Game.Run("ui tab_Hero", "ui card_1", "ui command", "mouse 4 0.5", "click 0", "frames 1");
+        Assert.Equal("Reach maximum number of heroes (1/1).", Tip);
+        Assert.False(panel.HeroCards[1].CanUse);
+        Game.Run("ui tab_Minion", "ui card_1", "ui command", "mouse 4 0.4", "click 0");
+        Assert.Equal("Need at least one hero without minions.", Tip);
+        Assert.False(panel.MinionCards[1].CanUse);
+        Game.Run("ui tab_Hero");
+        Game.Units("hero_fish")[0].TakeDamage(1000);
+        Game.Run("frames 2");
+        Assert.True(panel.HeroCards[1].CanUse);
+        Assert.Equal("", Tip);
     }
 
     [Fact]

@@ -106,9 +106,21 @@ namespace Cards
 
         UX.ErrorContext _errorContext;
 
+        /// <summary>
+        /// Heroes stop at the level's limit; minions need a hero that leads none yet.
+        /// </summary>
         public bool GetGeneralUsableConditionForCardGroup()
         {
-            return true;
+            var heroes = TDGame.Battle.Heroes;
+            if (CurrentTab == EntityType.Hero && heroes.Count >= TDGame.Battle.MaxHeroesAmount)
+                _errorContext = UX.ErrorContext.ReachMaximumNumberOfHeroes;
+            else if (CurrentTab == EntityType.Minion && !heroes.Any())
+                _errorContext = UX.ErrorContext.LetSummonHeroesFirst;
+            else if (CurrentTab == EntityType.Minion && heroes.All(hero => hero.minions.Any()))
+                _errorContext = UX.ErrorContext.NeedAtLeastOneHeroWithoutMinions;
+            else
+                return true;
+            return false;
         }
 
         public void SwitchTab(EntityType type)

@@ -100,6 +100,8 @@ namespace Cores
                 _ => null
             };
             if (list != null && !list.Contains(entity)) list.Add(entity);
+            // A new hero changes which hero and minion cards can be used.
+            if (list == Heroes) CardPanel.Main.RecalculateUsable();
         }
 
         /// <summary>
