@@ -140,6 +140,14 @@ public class Issue5Tests
         Game.Run("ui tab_Hero", "ui card_1", "ui command", "click 1");
         Assert.False(EntityPlacer.Main.InProgress);
         Assert.False(Ui("Preview").activeSelf);
+        var slime = Game.Spawn("enemy_slime", 6, 3);
+        Game.Run("mouse 0 0.3", "click 0");
+        Assert.False(Ui("move").activeSelf);
+        Game.Run("mouse 6 3.3", "click 0");
+        Assert.Same(slime, SelectHandler.Main.SelectedEntity);
+        Assert.False(Ui("move").activeSelf);
+        Game.Run("mouse -5 -4.2", "click 0");
+        Assert.True(Ui("move").activeSelf);
     }
 
     [Fact]

@@ -52,7 +52,7 @@ public class Issue6Tests
     {
         Game.Start();
         var hero = Game.Spawn("hero_fish", 4, 0);
-        Game.Spawn("enemy_slime", -8, -4);
+        var slime = Game.Spawn("enemy_slime", -8, -4);
         Game.Run("key Alpha1", "mouse -8 -3.6", "click 1");
         Assert.False(hero.IsMoveRequested);
         Game.Run("mouse 6 -3", "click 1");
@@ -61,6 +61,10 @@ public class Issue6Tests
         Assert.False(hero.IsMoveRequested);
         Assert.InRange(Vector2.Distance(hero.transform.position, new Vector2(6, -3)), 0, 0.36f);
         Assert.Equal(Vector3.zero, hero.Agent.velocity);
+        slime.TakeDamage(1000);
+        hero.Teleport(new Vector2(3, 2.5f));
+        Game.Run("mouse -8 -4", "click 1", "seconds 20");
+        Assert.False(hero.IsMoveRequested);
     }
 
     [Fact]

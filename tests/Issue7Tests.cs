@@ -119,6 +119,7 @@ public class Issue7Tests
         Game.Start();
         var hero = Game.Spawn("hero_fish", 0, -4);
         SpawnSystem.Main.SpawnMinion("minion_archer", 2, hero).Forget();
+        SpawnSystem.Main.SpawnMinion("minion_assassin", 1, hero).Forget();
         var minions = hero.minions.ToList();
         hero.Teleport(new Vector2(8, -4));
         PlayerLoop.Seconds(5);
@@ -135,6 +136,13 @@ public class Issue7Tests
         Assert.True(hero);
         PlayerLoop.Seconds(1.1f);
         Assert.False(hero);
+
+        // A freed assassin leaps with nothing to bound it.
+        minions[2].Teleport(new Vector2(-12, 4));
+        var slime = Game.Spawn("enemy_slime", -9.5f, 4);
+        slime.stunSources.Add(this);
+        PlayerLoop.Seconds(1.5f);
+        Assert.InRange(slime.CurrentHP, 100, 105);
     }
 
     [Fact]

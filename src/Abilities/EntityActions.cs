@@ -33,6 +33,9 @@ namespace Abilities
         public void Show()
         {
             gameObject.SetActive(true);
+            var selected = SelectHandler.Main.SelectedEntity;
+            // Only what the player places can be moved: no monster, no main tower.
+            moveBtn.gameObject.SetActive(selected.type != Entities.EntityType.Monster && selected is not Towers.MainTower);
             skillBtn.gameObject.SetActive(SelectHandler.Main.SelectedEntity.Skill);
         }
 

@@ -44,9 +44,10 @@ namespace AI.Actions
             if (Vector2.Distance(selfPosition, targetPosition) > maxRange * 1.25f)
             {
                 // Behind the target is tried first, then in front; each is used only if it lies
-                // within 5 units of the commander, so the unit stays near it.
+                // within 5 units of the commander, so the unit stays near it; with no commander
+                // nothing bounds the leap, so it lands behind.
                 Vector3 backPoint = targetPosition + (targetPosition - selfPosition).normalized * maxRange;
-                if (Vector2.Distance(Self.Commander.transform.position, backPoint) < 5f)
+                if (!Self.Commander || Vector2.Distance(Self.Commander.transform.position, backPoint) < 5f)
                 {
                     // The delays bracket the teleport; base.OnStart runs only after them, so the
                     // swing begins after the unit lands.
