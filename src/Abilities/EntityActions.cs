@@ -25,7 +25,6 @@ namespace Abilities
             Main = this;
             moveBtn.onClick.AddListener(() => EntityPlacer.Main.StartMove(SelectHandler.Main.SelectedEntity));
             skillBtn.onClick.AddListener(() => SelectHandler.Main.SelectedEntity.Skill.Request());
-            FocusUIs.Clear();
             FocusUIs.AddRange(GetComponentsInChildren<Transform>(true));
             gameObject.SetActive(false);
         }

@@ -150,7 +150,6 @@ namespace Entities
             OnHealthChanged?.Invoke(this);
         }
 
-        #region Health
         public void TakeDamage(float damage, Transform source = null)
         {
             if (!IsAlive || MaxHP <= 0) return;
@@ -189,9 +188,7 @@ namespace Entities
         {
             Addressables.ReleaseInstance(gameObject);
         }
-        #endregion
 
-        #region Agent
         public void DisableAgent()
         {
             if (Agent) Agent.enabled = false;
@@ -231,9 +228,7 @@ namespace Entities
         {
             Commander = commander;
         }
-        #endregion
 
-        #region Targets
         /// <summary>
         /// Picks the nearest living target inside the attack range, outside the minimum range when there is one.
         /// </summary>
@@ -264,9 +259,7 @@ namespace Entities
         public bool IsEnemy(Entity other) => other && (type == EntityType.Monster) != (other.type == EntityType.Monster);
 
         public bool IsGroundUnit() => Config.agent != AgentType.Fly;
-        #endregion
 
-        #region States
         public UniTask AddPreventMove(object source)
         {
             movePreventSources.Add(source);
@@ -321,9 +314,7 @@ namespace Entities
                 IsHypnotizing = false;
             }
         }
-        #endregion
 
-        #region Special
         void ActivateSpecialBuff()
         {
             var buff = GetComponent<Specials.SpecialBuff>();
@@ -344,9 +335,7 @@ namespace Entities
             }
             buff.OnDeactivate();
         }
-        #endregion
 
-        #region Animation
         AnimancerState Play(ClipTransition clip)
         {
             return animancer && clip != null && clip.Clip ? animancer.Play(clip) : null;
@@ -384,9 +373,7 @@ namespace Entities
             scale.x = Mathf.Abs(scale.x) * Mathf.Sign(direction);
             model.localScale = scale;
         }
-        #endregion
 
-        #region Mouse
         void OnMouseEnter()
         {
             HoveringEntity = this;
@@ -402,6 +389,5 @@ namespace Entities
             if (UX.CameraMovement.Main.Dragged) return;
             SelectHandler.Main.SelectedEntity = this;
         }
-        #endregion
     }
 }

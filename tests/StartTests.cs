@@ -7,7 +7,7 @@ using Maps;
 using Spawns;
 using Xunit;
 
-public class Issue3Tests
+public class StartTests
 {
     [Fact]
     public void StartLoadsCardConfigsOnceWithTypeDefaults()

@@ -7,7 +7,7 @@ using Projectiles;
 using UnityEngine;
 using Xunit;
 
-public class Issue8Tests
+public class TrapAndSpellTests
 {
     static int Amount(string id) => CardPanel.Main.TrapCards.Concat(CardPanel.Main.SpecialsCards).Concat(CardPanel.Main.SpellCards).First(c => c.id == id).amount;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Issue6Tests
+public class SelectionTests
 {
     static GameObject Ui(string name) => Scene.Root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     static Entity Selected => SelectHandler.Main.SelectedEntity;

@@ -9,7 +9,7 @@ using Entities;
 using UnityEngine;
 using Xunit;
 
-public class Issue7Tests
+public class UnitTests
 {
     static EntityAction Current(Entity e) => e.GetComponent<EntityBehaviorTree>().Current;
 

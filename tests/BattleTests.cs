@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using Xunit;
 
-public class Issue4Tests
+public class BattleTests
 {
     static BattleProgress Battle => TDGame.Battle;
 

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Issue5Tests
+public class CardTests
 {
     static GameObject Ui(string name) => Scene.Root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     static GameObject Child(GameObject parent, string name) => parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
