@@ -35,7 +35,7 @@ namespace Abilities
             var selected = SelectHandler.Main.SelectedEntity;
             // Only what the player places can be moved: no monster, no main tower.
             moveBtn.gameObject.SetActive(selected.type != Entities.EntityType.Monster && selected is not Towers.MainTower);
-            skillBtn.gameObject.SetActive(SelectHandler.Main.SelectedEntity.Skill);
+            skillBtn.gameObject.SetActive(selected.Skill);
         }
 
         public void Hide()

@@ -32,7 +32,7 @@ namespace UnityEngine.AI
             velocity = Vector3.zero;
             if (!hasPath || remainingDistance <= stoppingDistance) return;
             var from = transform.position;
-            transform.position = Vector3.MoveTowards(from, destination, Mathf.Min(speed * Time.deltaTime, remainingDistance));
+            transform.position = Vector3.MoveTowards(from, destination, speed * Time.deltaTime);
             velocity = (transform.position - from) / Time.deltaTime;
         }
     }
