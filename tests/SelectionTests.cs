@@ -45,6 +45,12 @@ public class SelectionTests
         hero.TakeDamage(1000);
         Game.Run("frames 2");
         Assert.Null(Selected);
+        var fish = Game.Spawn("hero_fish", 4, 0);
+        Game.Run("key Alpha1", "ui skill");
+        fish.TakeDamage(1000);
+        Game.Run("frames 2");
+        Assert.Null(Selected);
+        Assert.Same(SelectHandler.Main.transform, ring.transform.parent);
     }
 
     [Fact]

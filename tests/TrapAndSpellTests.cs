@@ -4,6 +4,7 @@ using Cores;
 using Entities;
 using Maps;
 using Projectiles;
+using Traps;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,18 @@ public class TrapAndSpellTests
         Assert.False(trap);
         Assert.False(slime.IsMovePrevent);
         Assert.Equal(2, Amount("trap_003"));
+
+        // Two bound at once: the trap lives until the later binding, which spent the last charge, ends.
+        Game.Start();
+        trap = Game.Spawn("trap_003", 0, 5);
+        Scene.Set(trap.GetComponent<Trap_FootBinding>(), "useTime", 2);
+        var slimes = new[] { Game.Spawn("enemy_slime", 0, 6.5f), Game.Spawn("enemy_slime", 1, 6.5f) };
+        PlayerLoop.Seconds(2.5f);
+        Assert.All(slimes, s => Assert.True(s.IsMovePrevent));
+        while (slimes.All(s => s.IsMovePrevent)) PlayerLoop.Frame();
+        Assert.True(trap.IsAlive);
+        PlayerLoop.Seconds(2);
+        Assert.False(trap.IsAlive);
     }
 
     [Fact]
@@ -74,8 +87,12 @@ public class TrapAndSpellTests
         Game.Start();
         var trap = Game.Spawn("trap_004", -10, 0);
         var ready = trap.GetComponentsInChildren<Transform>(true).First(t => t.name == "ready").gameObject;
+        var early = Game.Spawn("enemy_slime", -9, 0);
+        early.stunSources.Add(this);
         PlayerLoop.Seconds(2);
         Assert.False(ready.activeSelf);
+        Assert.False(early.IsHypnotizing);
+        early.TakeDamage(1000);
         TDGame.Battle.StartNight();
         PlayerLoop.Seconds(3.5f);
         Assert.False(ready.activeSelf);
@@ -86,6 +103,18 @@ public class TrapAndSpellTests
         var x = hypnotized[0].transform.position.x;
         PlayerLoop.Seconds(1);
         Assert.True(hypnotized[0].transform.position.x < x);
+
+        // A night event during a cooldown starts no second one: 4 s, then a hit at 5.25 s and the next at 11 s.
+        Game.Start();
+        trap = Game.Spawn("trap_004", -10, 0);
+        Scene.Set(trap.GetComponent<Trap_Hypnotize>(), "cooldown", new Vector2(4, 4));
+        Scene.Set(trap.GetComponent<Trap_Hypnotize>(), "delayDetect", new Vector2(0.5f, 0.5f));
+        foreach (var y in new[] { 0f, 1f }) Game.Spawn("enemy_slime", -9, y).stunSources.Add(this);
+        TDGame.Battle.StartNight();
+        PlayerLoop.Seconds(2.5f);
+        TDGame.Battle.OnNight();
+        PlayerLoop.Seconds(6);
+        Assert.Single(Game.Units("enemy_slime"), s => s.IsHypnotizing);
     }
 
     [Fact]

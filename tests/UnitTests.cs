@@ -74,8 +74,9 @@ public class UnitTests
     [Fact]
     public void AssassinLeapsBehindOrInFrontNearItsCommanderAndAddsLostHealth()
     {
-        // Behind the target when that lies within 5 of the commander, else in front.
-        foreach (var (x, landing) in new[] { (3.5f, 4.5f), (4.2f, 3.2f) })
+        // Behind the target when that lies within 5 of the commander, else in front; a stun that ends
+        // the attack before the leap or the swing stops both.
+        foreach (var (x, landing) in new (float, float?)[] { (3.5f, 4.5f), (4.2f, 3.2f), (3.5f, null), (2f, null) })
         {
             Game.Start();
             var hero = Game.Spawn("hero_fish", 0, -4);
@@ -86,9 +87,15 @@ public class UnitTests
             var slime = Game.Spawn("enemy_slime", x, -4);
             slime.stunSources.Add(this);
             slime.TakeDamage(50);
+            if (landing == null)
+            {
+                while (!assassin.IsAttacking) PlayerLoop.Frame();
+                assassin.stunSources.Add(this);
+            }
+            var at = landing ?? assassin.transform.position.x;
             PlayerLoop.Seconds(1.5f);
-            Assert.InRange(assassin.transform.position.x, landing - 0.1f, landing + 0.1f);
-            Assert.InRange(slime.CurrentHP, 70 - 20 - 5, 70 - 15 - 5);
+            Assert.InRange(assassin.transform.position.x, at - 0.1f, at + 0.1f);
+            Assert.InRange(slime.CurrentHP, landing == null ? 70 : 70 - 20 - 5, landing == null ? 70 : 70 - 15 - 5);
         }
     }
 

@@ -225,6 +225,8 @@ namespace Cores
             switch (InMode)
             {
                 case Mode.Place:
+                    // Kept, as a new action may start while the spawn is awaited.
+                    var card = CardToPlace;
                     //summon entity
                     switch (CardToPlace.type)
                     {
@@ -240,7 +242,7 @@ namespace Cores
                             break;
                     }
                     // Card use is recorded after the spawn await returns.
-                    Cards.CardPanel.Main.OnPlace(CardToPlace);
+                    Cards.CardPanel.Main.OnPlace(card);
                     break;
                 case Mode.Move:
                     EntityToMove.Teleport(CurrentPosition);
@@ -255,8 +257,8 @@ namespace Cores
                     break;
             }
 
-            // Runs after the awaits, so a new action started during a spawn is wiped here.
-            ClearData();
+            // Runs after the awaits; a new action started during a spawn keeps its data.
+            if (!InProgress) ClearData();
         }
 
         /// <summary>

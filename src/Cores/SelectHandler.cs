@@ -65,8 +65,8 @@ namespace Cores
             set
             {
                 // While a placement is running, a click on an entity is sent to the placer as a
-                // commander choice, not a selection.
-                if (EntityPlacer.Main.InProgress)
+                // commander choice, not a selection; clearing the selection is not diverted.
+                if (EntityPlacer.Main.InProgress && value != null)
                 {
                     EntityPlacer.Main.TrySetCommander(value);
                     return;

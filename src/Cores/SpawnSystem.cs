@@ -99,7 +99,7 @@ namespace Cores
       // A copy is iterated so the list can change while objects are destroyed.
       foreach (var entity in entities.ToArray())
       {
-        Destroy(entity.gameObject);
+        Addressables.ReleaseInstance(entity.gameObject);
       }
     }
 

@@ -27,6 +27,7 @@ namespace Traps
 		[SerializeField] private GameObject partPrefab;
 
 		private float _lastBinding;
+		private int _activeBindings;
 
 		protected override void Awake()
 		{
@@ -71,8 +72,9 @@ namespace Traps
 				};
 
 				// The count drops when the binding starts, so the final use kills the trap only
-				// once its binding ends.
+				// once every binding has ended.
 				useTime--;
+				_activeBindings++;
                 Self.labelTest.SetText($"{useTime}");
                 _lastBinding = Time.time;
 				target.AddPreventMove(binding).Forget();
@@ -89,7 +91,8 @@ namespace Traps
 
 			binding.target.RemovePreventMove(binding).Forget();
 			Destroy(binding.part);
-			if (useTime == 0)
+			// The trap dies once its last charge is spent and no binding still holds.
+			if (--_activeBindings == 0 && useTime == 0)
 			{
 				Self.OnStartDeath();
 				return;

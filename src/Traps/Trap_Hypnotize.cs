@@ -58,6 +58,8 @@ namespace Traps
 
             if (IsCooldown) return;
             if (IsAttacking) return;
+            // Asleep by day and until the first night's cooldown ends.
+            if (!readySignal.activeSelf) return;
 			var target = Self.findingDetector.targets.First(t => t.IsHypnotizing == false);
             IsAttacking = true;
             // The target is marked before the wind-up so other triggers skip it.
@@ -83,7 +85,8 @@ namespace Traps
 		
 		private void OnNight()
 		{
-			StartCooldown().Forget();
+			// A cooldown already running serves as the night's wait.
+			if (!IsCooldown) StartCooldown().Forget();
 		}
 
 		private async UniTask StartCooldown()

@@ -26,9 +26,16 @@ namespace UX
 			// Snaps to the low point first so the yoyo runs from -movement to +movement.
 			transform.DOLocalMoveY(-movement, 0);
 			tween = transform.DOLocalMoveY(movement, duration).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
-			// A handler is added on every enable and never removed, so repeated enables stack
-			// handlers.
-			if (!!self) self.OnDeath += (_) => tween?.Kill();
+			// Added on every enable and removed on disable, with the tween.
+			if (!!self) self.OnDeath += OnOwnerDeath;
 		}
+
+		private void OnDisable()
+		{
+			tween?.Kill();
+			if (!!self) self.OnDeath -= OnOwnerDeath;
+		}
+
+		private void OnOwnerDeath(Entity _) => tween?.Kill();
 	}
 }

@@ -40,11 +40,16 @@ namespace UX
 
 		private void OnEnable()
 		{
-			// Needs an Entity on a parent; the subscription is made on every enable.
+			// Needs an Entity on a parent; the subscription is made on every enable and undone on disable.
 			Self = GetComponentInParent<Entity>();
 			Self.OnHealthChanged += OnHealthChanged;
 
 			heathFill.GetComponent<Image>().color = Self.type == EntityType.Monster ? enemyColor : friendlyColor;
+		}
+
+		private void OnDisable()
+		{
+			if (Self) Self.OnHealthChanged -= OnHealthChanged;
 		}
 
 		private void OnHealthChanged(Entity a)

@@ -48,11 +48,12 @@ namespace AI.Actions
 
         /// <summary>
         /// Timings scale inversely with attack speed: at speed 2 the hit comes after 0.175s and the
-        /// end 0.225s later.
+        /// end 0.225s later. An attack ended before the hit deals none.
         /// </summary>
         async UniTask PlayAttackFake()
         {
             await BattleTask.Delay(0.35f / Self.AttackSpeed);
+            if (!Self.IsAttacking) return;
             AttackClip_OnAttack();
 
             await BattleTask.Delay(0.45f / Self.AttackSpeed);

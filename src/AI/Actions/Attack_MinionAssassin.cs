@@ -50,8 +50,10 @@ namespace AI.Actions
                 if (!Self.Commander || Vector2.Distance(Self.Commander.transform.position, backPoint) < 5f)
                 {
                     // The delays bracket the teleport; base.OnStart runs only after them, so the
-                    // swing begins after the unit lands.
+                    // swing begins after the unit lands. An attack ended meanwhile neither leaps
+                    // nor swings.
                     await BattleTask.Delay(0.25f);
+                    if (!Self.IsAttacking) return;
                     Self.Teleport(backPoint);
                     await BattleTask.Delay(0.15f);
                 }
@@ -61,12 +63,14 @@ namespace AI.Actions
                     if (Vector2.Distance(Self.Commander.transform.position, frontPoint) < 5f)
                     {
                         await BattleTask.Delay(0.25f);
+                        if (!Self.IsAttacking) return;
                         Self.Teleport(frontPoint);
                         await BattleTask.Delay(0.15f);
                     }
                 }
             }
 
+            if (!Self.IsAttacking) return;
             base.OnStart();
         }
 
