@@ -41,7 +41,7 @@ namespace Cores
         /// <summary>
         /// Far-off point where the moving entity is parked while its preview follows the mouse.
         /// </summary>
-        static readonly Vector2 RaDao = new Vector2(1000, 1000);
+        static readonly Vector2 ParkingPoint = new Vector2(1000, 1000);
 
         /// <summary>
         /// Minion cards have no drop point; clicking a hero with no minions picks it as commander
@@ -92,8 +92,8 @@ namespace Cores
                     preview.SetColor(canPlace ? safeColor : unSafeColor);
                     break;
                 case Mode.CastSkill:
-                    var pos222 = (Vector2)TDGame.MainCamera.ScreenToWorldPoint(Input.mousePosition);
-                    indicator.SetPosition(pos222);
+                    var indicatorPos = (Vector2)TDGame.MainCamera.ScreenToWorldPoint(Input.mousePosition);
+                    indicator.SetPosition(indicatorPos);
                     canPlace = !Cards.UIManager.IsOverUI;
                     break;
             }
@@ -166,7 +166,7 @@ namespace Cores
             previewOld.SetColor(oldColor);
 
             // Moved off the field so its collider does not block its own preview.
-            EntityToMove.Teleport(RaDao);
+            EntityToMove.Teleport(ParkingPoint);
 
 
             Cards.UIManager.Main.tipView.Show(UX.TipContext.ChoosePlaceToMove);

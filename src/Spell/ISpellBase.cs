@@ -46,9 +46,9 @@ namespace Spell
         /// </summary>
         public void FinishCast(Vector2 position)
         {
-            foreach (var enemy in _detector.Allies)
+            foreach (var ally in _detector.Allies)
             {
-                enemy.HealPercent(healPercent);
+                ally.HealPercent(healPercent);
             }
         }
     }

@@ -52,7 +52,7 @@ namespace UX
 			if (Self) Self.OnHealthChanged -= OnHealthChanged;
 		}
 
-		private void OnHealthChanged(Entity a)
+		private void OnHealthChanged(Entity entity)
 		{
 			var baseFillSize = fillImg.sizeDelta;
 
