@@ -29,17 +29,16 @@ namespace Cores
         /// </summary>
         public void AddFocusUIs(Transform root)
         {
-            IEnumerable<Transform> GetAllChild(Transform _t)
+            IEnumerable<Transform> GetAllChild(Transform parent)
             {
-                var childs = new List<Transform>();
-                foreach (var _c in _t)
+                var children = new List<Transform>();
+                foreach (Transform child in parent)
                 {
-                    var item = (Transform)_c;
-                    childs.Add(item);
-                    if (item.childCount > 0)
-                        childs.AddRange(GetAllChild(item));
+                    children.Add(child);
+                    if (child.childCount > 0)
+                        children.AddRange(GetAllChild(child));
                 }
-                return childs;
+                return children;
             }
 
             FocusUIs.Add(root);
@@ -161,7 +160,7 @@ namespace Cores
         public void ShowAttackRange(string id, Transform attach, Vector2 offset)
         {
             var cfg = CardsConfig.GetCard(id);
-            if (cfg is ICanAttack canAttackCard)
+            if (cfg is ICanAttack)
             {
                 attackRangeIndicator.Show(cfg.atkRange.y, attach, offset);
                 if (cfg.atkRange.x > 0)
@@ -169,7 +168,7 @@ namespace Cores
                     attackMinRangeIndicator.Show(cfg.atkRange.x, attach, offset);
                 }
             }
-            else if (cfg is Config_TrapCard trapCard)
+            else if (cfg is Config_TrapCard)
             {
                 attackRangeIndicator.Show(cfg.seekRange, attach, offset);
             }
