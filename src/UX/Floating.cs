@@ -27,13 +27,13 @@ namespace UX
 			transform.DOLocalMoveY(-movement, 0);
 			tween = transform.DOLocalMoveY(movement, duration).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
 			// Added on every enable and removed on disable, with the tween.
-			if (!!self) self.OnDeath += OnOwnerDeath;
+			if (self) self.OnDeath += OnOwnerDeath;
 		}
 
 		private void OnDisable()
 		{
 			tween?.Kill();
-			if (!!self) self.OnDeath -= OnOwnerDeath;
+			if (self) self.OnDeath -= OnOwnerDeath;
 		}
 
 		private void OnOwnerDeath(Entity _) => tween?.Kill();

@@ -30,7 +30,7 @@ namespace UX
 			Show(radius, radius, parent, offset);
 			// The optional fill is scaled by the radius itself, so the fill sprite must be one
 			// unit in radius at scale 1.
-			if (!!fill) fill.localScale = Vector3.one * radius;
+			if (fill) fill.localScale = Vector3.one * radius;
 		}
 
 		public void Hide()
