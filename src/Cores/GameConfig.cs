@@ -21,7 +21,6 @@ namespace Cores
             if (Entities) return;
             Entities = await Addressables.LoadAssetAsync<CardsConfig>("cards_config");
             Entities.Init();
-            await UniTask.CompletedTask;
         }
 
 
